@@ -1,0 +1,11 @@
+namespace Plugin.App.Enums
+{
+    /// <summary>
+    /// Тип отложенного запроса к NewPay
+    /// </summary>
+    public enum NewPayRequestType
+    {
+        Return,
+        Cancel,
+    }
+}
