@@ -34,9 +34,10 @@ namespace Plugin.App.Tests
         }
 
         [Fact]
-        public void ReturnPaymentFailsWhenServerIsUnreachable()
+        public void ReturnPaymentFailsWhenServerIsUnreachableOrPaymentDataIsMissing()
         {
             Assert.Throws<PaymentActionFailedException>(() => _processor.ReturnPayment(100, null, Guid.Empty, Guid.Empty, null, null, null, null, Host.PaymentData(true, "token")));
+            Assert.Throws<PaymentActionFailedException>(() => _processor.ReturnPayment(100, null, Guid.Empty, Guid.Empty, null, null, null, null, new Resto.Front.Host.PaymentDataContext()));
         }
 
         [Fact]
@@ -50,6 +51,7 @@ namespace Plugin.App.Tests
 
                 worker.Elapsed();
                 Assert.Equal(FpsSaleStatus.Cancelled, PluginContext.PaymentRestClient.GetSale(saleToken).Status);
+                Assert.Null(PluginContext.NewPayRequestCacheQueue.Dequeue());
             }
         }
 

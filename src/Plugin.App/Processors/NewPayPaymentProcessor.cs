@@ -158,6 +158,7 @@ namespace Plugin.App.Processors
             catch (Exception exception)
             {
                 PluginContext.Logger.Error(exception, "Не удалось корректно провести операцию возврата средств из-за ошибки: {ErrorMEssage}", exception.Message);
+                throw new PaymentActionFailedException(exception.Message);
             }
         }
 

@@ -36,8 +36,6 @@ namespace Plugin.App.Workers
                 PluginContext.NewPayRequestCacheQueue.Enqueue(model);
                 throw;
             }
-
-            PluginContext.NewPayRequestCacheQueue.Enqueue(model);
         }
     }
 }
