@@ -7,13 +7,11 @@ using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Data.Organization;
 using Resto.Front.Api.Data.Payments;
 using Resto.Front.Api.Data.Security;
-using Resto.Front.Api.Editors.Stubs;
 using Resto.Front.Api.Exceptions;
 using Resto.Front.Api.UI;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using WindowHelper = Plugin.App.Helpers.WindowHelper;
 
 namespace Plugin.App.Processors
 {
@@ -170,9 +168,9 @@ namespace Plugin.App.Processors
                 if (paymentData is not null && !paymentData.IsPaid)
                 {
                     var sum = order.ResultSum - order.Payments.Sum(item => item.Sum);
-                    var value = operationService.CreateEditSession();
-                    value.ChangePaymentItemSum(sum, 0, sum, (IPaymentItemStub)paymentItem, (IOrderStub)order);
-                    operationService.SubmitChanges(PluginContext.Credentials, value);
+                    var editSession = operationService.CreateEditSession();
+                    editSession.ChangePaymentItemSum(sum, 0, sum, paymentItem, order);
+                    operationService.SubmitChanges(PluginContext.Credentials, editSession);
                 }
             }
             catch (PaymentActionCancelledException)
@@ -267,7 +265,7 @@ namespace Plugin.App.Processors
             catch (Exception exception)
             {
                 PluginContext.Logger.Error(exception, exception.Message);
-                throw new PaymentActionFailedException($"Не удалось провести оплату NewPay. Попробуйте повторно либо удалите тип оплаты из заказа.");
+                throw new PaymentActionFailedException("Не удалось провести оплату NewPay. Попробуйте повторно либо удалите тип оплаты из заказа.");
             }
             finally
             {
