@@ -30,7 +30,7 @@ namespace Plugin.App.Handlers.IikoNotifications
         {
             _subscriptions = new CompositeDisposable
             {
-                PluginContext.Notifications.SubscribeOnNavigatingToPaymentScreen((order, pointOfSail, os, vm) =>
+                PluginContext.Notifications.SubscribeOnNavigatingToPaymentScreen((order, pointOfSale, os, vm) =>
                 {
                     NavigatingToPaymentScreen(order, os);
                 }),
@@ -57,7 +57,7 @@ namespace Plugin.App.Handlers.IikoNotifications
         {
             try
             {
-                if (order is IDeliveryOrder deliveryOrder)
+                if (order is IDeliveryOrder)
                 {
                     return;
                 }
