@@ -8,7 +8,7 @@ namespace Plugin.App.Workers
     public class NewPayRequestWorker : BaseWorker
     {
         public NewPayRequestWorker(TimeSpan interval, bool isRun = true)
-            : base($"NewPayRequestWorker", interval, isRun: isRun, logger: null)
+            : base("NewPayRequestWorker", interval, isRun: isRun, logger: null)
         {
 
         }

@@ -2,7 +2,6 @@ using Serilog;
 using System;
 using System.Collections.Generic;
 using System.Reactive.Disposables;
-using System.Windows.Forms;
 
 namespace Plugin.App.Workers
 {
